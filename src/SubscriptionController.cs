@@ -30,6 +30,7 @@ public class SubscriptionController : MonoBehaviour
 
     SubscriptionScreen m_previousScreen;
     SubscriptionScreen m_actualScreen;
+    string m_productId;
 
     List<SubscriptionLocalization> m_productLocalizationComponents;
     List<SubscriptionOfferLocalization> m_offerLocalizationComponents;
@@ -135,6 +136,7 @@ public class SubscriptionController : MonoBehaviour
         
         UIMgr.GetInstance().CurrentPopup = UIPopupName.Premium;
 
+        m_productId = productId;
         payment.Setup(productId);
         UXCamMgr.GetInstance().EnableSensitiveMode();
 
@@ -233,7 +235,8 @@ public class SubscriptionController : MonoBehaviour
 
         if (NetworkMgr.GetInstance().HasInternetConnection() && success)
         {
-            payment.Setup();
+            payment.Setup(m_productId);
+            RefreshProductLocalizationComponents();
             components.canvas.enabled = true;
         }
         else
