@@ -18,14 +18,28 @@ public class SubscriptionScreen : MonoBehaviour
 
     public Name screenName;
 
+    /// <summary>The button that opens the carrier screen, where this screen has one.</summary>
+    public GameObject vodafoneButton;
+
     public void Setup(SubscriptionController controller)
     {
         controller.screensDict[screenName] = this;
+
+        VodafoneSubscriptionController vodafone = GetComponent<VodafoneSubscriptionController>();
+        if (vodafone != null)
+        {
+            vodafone.controller = controller;
+        }
     }
 
     public void Show()
     {
         gameObject.SetActive(true);
+
+        if (vodafoneButton != null)
+        {
+            vodafoneButton.SetActive(VodafoneSubscriptionController.EnableVodafoneButton());
+        }
     }
 
     public void Hide()

@@ -13,6 +13,7 @@ public class VodafoneSubscriptionController : MonoBehaviour
     JSON m_productToBuy;
     JSON[] m_defaultProducts;
     JSON m_productsAvailable;
+    JSON[] m_productsShown;
     bool m_requestEnded;
 
     // Use this for initialization
@@ -37,6 +38,7 @@ public class VodafoneSubscriptionController : MonoBehaviour
     void SetUI()
     {
         bool userEnjoyedTrial = RalrezoManager.GetInstance().user.TrialEnjoyed;
+        m_productsShown = new JSON[m_defaultProducts.Length];
 
         for (int i = 0; i < m_defaultProducts.Length; i++)
         {
@@ -49,6 +51,7 @@ public class VodafoneSubscriptionController : MonoBehaviour
                 auxProduct = m_productsAvailable.ToJSON(auxOption.ToString("fallback"));
             }
 
+            m_productsShown[i] = auxProduct;
             SetUIProductData(auxProduct, i);
         }
     }
@@ -123,7 +126,7 @@ public class VodafoneSubscriptionController : MonoBehaviour
 
     public void BuyProduct(int option)
     {
-        m_productToBuy = m_productsAvailable.ToJSON(m_defaultProducts[option].ToString("key"));
+        m_productToBuy = m_productsShown[option];
         Buy();
     }
 
@@ -146,6 +149,8 @@ public class VodafoneSubscriptionController : MonoBehaviour
 
     void OnVodafoneSubscription(bool success, string status_response) 
     {
+        AppController.SetInputBlocked(false);
+
         if (success)
         {
             RalrezoManager.GetInstance().user.Subscribed = true;
@@ -155,8 +160,6 @@ public class VodafoneSubscriptionController : MonoBehaviour
         }
         else
         {
-            AppController.SetInputBlocked(false);
-
             DebugSystem.LogError("Vodafone Purchase", "Buy was not successful: " + status_response);
         }
     }

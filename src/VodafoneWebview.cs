@@ -107,6 +107,7 @@ public class VodafoneWebView : Webview
 
     void GoBack()
     {
+        AppController.SetInputBlocked(false);
         DestroyWebview();
         UnSubscribeEvents();
     }

@@ -106,6 +106,23 @@ static partial class Layouts
         AddButton("Buy", payMain, controller, nameof(SubscriptionController.Buy));
         AddButton("Close", payMain, controller, nameof(SubscriptionController.Hide))
             .onClick.AddPersistentListener(controller, nameof(SubscriptionController.CallOnFinishCancel));
+        payMain.vodafoneButton = AddButton("Carrier", payMain, controller, nameof(SubscriptionController.GoTo), SubscriptionScreen.Name.Vodafone).gameObject;
+
+        var carrier = AddScreen(controller, SubscriptionScreen.Name.Vodafone);
+        var vodafone = carrier.gameObject.AddComponent<VodafoneSubscriptionController>();
+        var parts = vodafone.components = carrier.gameObject.AddComponent<VodafoneSubscriptionComponents>();
+        parts.prices = new Text[3];
+        parts.time_totals = new Text[3];
+        parts.buttonTexts = new Text[3];
+        parts.trials = new Image[3];
+        for (int i = 0; i < 3; i++)
+        {
+            parts.prices[i] = AddText("VodafonePrice" + i, carrier);
+            parts.time_totals[i] = AddText("VodafoneTotal" + i, carrier);
+            parts.trials[i] = Add<Image>("VodafoneTrial" + i, carrier);
+            parts.buttonTexts[i] = AddButton("VodafoneBuy" + i, carrier, vodafone, nameof(VodafoneSubscriptionController.BuyProduct), i).gameObject.AddComponent<Text>();
+        }
+        AddButton("VodafoneClose", carrier, controller, nameof(SubscriptionController.Hide));
 
         var offer = AddScreen(controller, SubscriptionScreen.Name.Offer);
         AddText("OldPrice", offer).gameObject.AddComponent<SubscriptionOfferLocalization>().labelID = "oldPrice";

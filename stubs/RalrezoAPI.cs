@@ -1,6 +1,6 @@
 // Stand-in for the account server's client (RalrezoAPI): it holds one account on this machine,
-// subscribed only once a store purchase was confirmed, and answers nothing while the device is
-// offline.
+// subscribed only once a store purchase was confirmed. It answers in the next frame, with an error
+// while the device is offline.
 using System;
 using System.Text.Json;
 using UnityEngine;
@@ -18,15 +18,15 @@ public class RalrezoAPI
 
     public static RalrezoAPI getInstance() => m_instance ??= new RalrezoAPI();
 
-    static bool Offline(Callback callback)
+    static void Answer(Callback callback, object body, int error = 0) => Host.Post(() =>
     {
-        if (Application.internetReachability != NetworkReachability.NotReachable) return false;
-        callback(false, "", new[] { 503 });
-        return true;
-    }
+        if (Application.internetReachability == NetworkReachability.NotReachable) error = 503;
+        callback(error == 0, error == 0 ? JsonSerializer.Serialize(body) : "", error == 0 ? new int[0] : new[] { error });
+    });
 
-    public void GetCurrentUser(Callback callback)
-    {
-        if (!Offline(callback)) callback(true, JsonSerializer.Serialize(new { id = m_id, subscribed = m_subscribed }), new int[0]);
-    }
+    public void GetCurrentUser(Callback callback) => Answer(callback, new { id = m_id, subscribed = m_subscribed });
+
+    /// <summary>The carrier's payment page for the product; an unknown (empty) product is refused.</summary>
+    public void VodafoneBuy(string storeId, Callback callback) =>
+        Answer(callback, new { url = carrierPage + "?product=" + Uri.EscapeDataString(storeId) }, string.IsNullOrEmpty(storeId) ? 400 : 0);
 }

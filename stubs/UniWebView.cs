@@ -1,7 +1,6 @@
 // Stand-in for the UniWebView plug-in: a web view component. Nothing is rendered: the page is the
 // carrier's, so the host navigates it by calling Load and closes it with Close, as the user would.
 // A uniwebview:// URL becomes a message to the app instead of a page.
-using System;
 using UnityEngine;
 
 public struct UniWebViewEdgeInsets
@@ -12,14 +11,12 @@ public struct UniWebViewEdgeInsets
 
 public class UniWebViewMessage
 {
-    public string rawMessage, scheme, path;
+    public string rawMessage, path;
 
     public UniWebViewMessage(string url)
     {
         rawMessage = url;
-        var uri = new Uri(url);
-        scheme = uri.Scheme;
-        path = uri.Host + uri.AbsolutePath.TrimEnd('/');
+        path = url.Substring("uniwebview://".Length).Split('?')[0].TrimEnd('/');
     }
 }
 

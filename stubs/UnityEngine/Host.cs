@@ -17,6 +17,7 @@ namespace UnityEngine
         static List<GameObject> s_objects = new List<GameObject>();
         static List<Object> s_toDestroy = new List<Object>();
         static List<Coroutine> s_routines = new List<Coroutine>();
+        static List<Action> s_posted = new List<Action>();
         static Dictionary<(Type, string), MethodInfo> s_messages = new Dictionary<(Type, string), MethodInfo>();
         static Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
         static bool s_building, s_asset;
@@ -36,6 +37,7 @@ namespace UnityEngine
             foreach (var c in Live()) if (c.m_started && c.isActiveAndEnabled) Send(c, "FixedUpdate");
             foreach (var c in Live()) if (c.m_started && c.isActiveAndEnabled) Send(c, "Update");
             StepCoroutines();
+            foreach (var answer in s_posted.ToArray()) { s_posted.Remove(answer); answer(); }
             DG.Tweening.DOTween.Step(FrameTime);
             while (s_toDestroy.Count > 0)
             {
@@ -44,6 +46,9 @@ namespace UnityEngine
                 DestroyNow(o);
             }
         }
+
+        /// <summary>For the stand-ins of outside services: an answer that arrives in the next frame.</summary>
+        internal static void Post(Action answer) => s_posted.Add(answer);
 
         /// <summary>Sends a message to every live behaviour, as the engine does for application events.</summary>
         public static void Broadcast(string message, params object[] args)
