@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Text.Json;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -8,14 +10,16 @@ public enum AppScreen
 }
 
 /// <summary>
-/// The game's start, in the Main scene: loads the config and texts, reads the account and creates
-/// the subscription.
+/// The game's start, in the Main scene: loads the config, texts and catalogue, reads the account
+/// and creates the subscription.
 /// </summary>
 public class AppController : MonoBehaviour
 {
     static AppController m_instance;
 
     public AppScreen appScreen = AppScreen.Home;
+
+    List<ActivityInterface> m_activities = new List<ActivityInterface>();
 
     public static AppController GetInstance()
     {
@@ -33,11 +37,39 @@ public class AppController : MonoBehaviour
 
         ConfigJSONReader.Load(ResourcesMgr.instance.LoadFromResources<TextAsset>("config").text);
         Localization.Load(ResourcesMgr.instance.LoadFromResources<TextAsset>("texts").text);
+        LoadCatalogue(ResourcesMgr.instance.LoadFromResources<TextAsset>("catalogue").text);
         RalrezoManager.GetInstance().RefreshUser(null);
     }
 
     void Start()
     {
         SubscriptionController.Create();
+    }
+
+    void LoadCatalogue(string serialized)
+    {
+        var options = new JsonSerializerOptions { IncludeFields = true };
+        foreach (JsonElement activity in JsonDocument.Parse(serialized).RootElement.EnumerateArray())
+        {
+            bool video = activity.GetProperty("Type").GetString() == "video";
+            m_activities.Add((ActivityInterface)activity.Deserialize(video ? typeof(ActivityVideoRaw) : typeof(ActivityInterface), options));
+        }
+    }
+
+    public List<ActivityInterface> GetActivities(bool withVideos, bool onlyDownloaded, bool withPremium)
+    {
+        return m_activities.FindAll(a => (withVideos || !(a is ActivityVideoRaw)) && (!onlyDownloaded || a.IsDownloaded()) && (withPremium || !a.Premium));
+    }
+
+    /// <summary>Null for an id the catalogue lacks.</summary>
+    public ActivityInterface GetActivity(string id)
+    {
+        return m_activities.Find(a => a.ID == id);
+    }
+
+    /// <summary>The new activities whose gift was not given yet.</summary>
+    public List<ActivityInterface> GetNewActivities()
+    {
+        return m_activities.FindAll(a => a.New && !a.GiftGiven);
     }
 }

@@ -1,7 +1,9 @@
+using System;
 using UnityEngine;
+using UnityEngine.Networking;
 
 /// <summary>
-/// Loads assets from the game's Resources.
+/// Loads assets from the game's Resources, and pictures and sounds from the content server.
 /// </summary>
 public class ResourcesMgr
 {
@@ -19,8 +21,20 @@ public class ResourcesMgr
         }
     }
 
-    public T LoadFromResources<T>(string path) where T : Object
+    public T LoadFromResources<T>(string path) where T : UnityEngine.Object
     {
         return Resources.Load<T>(path);
+    }
+
+    /// <summary>The callback runs once the download has succeeded.</summary>
+    public void LoadFromURL(string url, DownloaderMgr.TypeResource type, Action<DownloadedResource> callback)
+    {
+        DownloaderMgr.GetInstance().Download(url, (UnityWebRequest request) =>
+        {
+            if (request.result == UnityWebRequest.Result.Success)
+            {
+                callback(new DownloadedResource(request));
+            }
+        });
     }
 }

@@ -18,6 +18,7 @@ static partial class Layouts
             case "UI/OfflineMode": return OfflineMode;
             case "UI/ParentalControl": return Gate;
             case "UI/Teaser": return Teaser;
+            case "UI/UI - New Content": return NewContent;
             default: return null;
         }
     }
@@ -51,6 +52,7 @@ static partial class Layouts
         var app = Node("AppController");
         app.AddComponent<AppController>();
         app.AddComponent<NetworkMgr>();
+        app.AddComponent<DownloaderMgr>();
         Node("EventSystem").AddComponent<EventSystem>();
         Node("Main Camera").AddComponent<Camera>();
         return app;

@@ -254,7 +254,8 @@ namespace UnityEngine
 
     public enum ForceMode2D { Force, Impulse }
 
-    /// <summary>Gravity, damping and motion each fixed step, moving the transform.</summary>
+    /// <summary>Gravity, damping and motion each fixed step, moving the transform. A body enters
+    /// the simulation at rest each time its object becomes active.</summary>
     public class Rigidbody2D : MonoBehaviour
     {
         public bool isKinematic;
@@ -264,6 +265,12 @@ namespace UnityEngine
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) =>
             velocity += force / mass * (mode == ForceMode2D.Impulse ? 1 : Time.fixedDeltaTime);
+
+        void OnEnable()
+        {
+            velocity = Vector2.zero;
+            angularVelocity = 0;
+        }
 
         void FixedUpdate()
         {

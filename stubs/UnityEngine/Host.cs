@@ -91,11 +91,20 @@ namespace UnityEngine
             foreach (Transform child in go.transform) Awake(child.gameObject);
         }
 
+        /// <summary>Awake once, then OnEnable each time the object becomes active.</summary>
         internal static void AwakeComponent(Component c)
         {
-            if (s_building || c.m_awoken || c.gameObject.m_asset || !c.gameObject.activeInHierarchy) return;
-            c.m_awoken = true;
-            if (c is MonoBehaviour) Send(c, "Awake");
+            if (s_building || c.m_enabled || c.gameObject.m_asset || !c.gameObject.activeInHierarchy || !(c is MonoBehaviour)) return;
+            bool first = !c.m_awoken;
+            c.m_awoken = c.m_enabled = true;
+            if (first) Send(c, "Awake");
+            Send(c, "OnEnable");
+        }
+
+        internal static void Disable(GameObject go)
+        {
+            foreach (var c in go.m_components) c.m_enabled = false;
+            foreach (Transform child in go.transform) Disable(child.gameObject);
         }
 
         // ---------- scenes and prefabs ----------

@@ -47,6 +47,7 @@ namespace UnityEngine
         {
             m_active = value;
             if (value) Host.Awake(this);
+            else Host.Disable(this);
         }
 
         public T GetComponent<T>() => m_components.OfType<T>().FirstOrDefault();
@@ -71,7 +72,7 @@ namespace UnityEngine
     public class Component : Object
     {
         internal GameObject m_gameObject;
-        internal bool m_awoken, m_started;
+        internal bool m_awoken, m_started, m_enabled;
 
         public GameObject gameObject => m_gameObject;
         public Transform transform => m_gameObject.transform;

@@ -191,15 +191,6 @@ namespace UnityEngine.Networking
         public byte[] data;
     }
 
-    public static class DownloadHandlerTexture
-    {
-        public static Texture2D GetContent(UnityWebRequest www)
-        {
-            var texture = new Texture2D(2, 2) { name = Path.GetFileNameWithoutExtension(www.url) };
-            return www.result == UnityWebRequest.Result.Success && texture.LoadImage(www.downloadHandler.data) ? texture : null;
-        }
-    }
-
     public static class DownloadHandlerAudioClip
     {
         public static AudioClip GetContent(UnityWebRequest www) =>

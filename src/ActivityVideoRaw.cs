@@ -1,0 +1,6 @@
+/// <summary>
+/// A video of the catalogue.
+/// </summary>
+public class ActivityVideoRaw : ActivityInterface
+{
+}
