@@ -15,6 +15,8 @@ public enum AppScreen
 /// </summary>
 public class AppController : MonoBehaviour
 {
+    const string LAST_ACTIVITY = "LastActivity";
+
     static AppController m_instance;
 
     public AppScreen appScreen = AppScreen.Home;
@@ -65,6 +67,16 @@ public class AppController : MonoBehaviour
     public ActivityInterface GetActivity(string id)
     {
         return m_activities.Find(a => a.ID == id);
+    }
+
+    public ActivityInterface GetLastActivity()
+    {
+        return GetActivity(PlayerPrefs.GetString(LAST_ACTIVITY));
+    }
+
+    public void SetLastActivity(ActivityInterface activity)
+    {
+        PlayerPrefs.SetString(LAST_ACTIVITY, activity.ID);
     }
 
     /// <summary>The new activities whose gift was not given yet.</summary>

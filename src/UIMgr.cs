@@ -13,8 +13,7 @@ public enum UIPopupName
     OfflinePopup,
     RateUsReward,
     Referral,
-    Teaser,
-    MinigameTest
+    Teaser
 }
 
 /// <summary>

@@ -19,6 +19,7 @@ static partial class Layouts
             case "UI/ParentalControl": return Gate;
             case "UI/Teaser": return Teaser;
             case "UI/UI - New Content": return NewContent;
+            case "MinigameTest/PuzzleTest": return Puzzle;
             default: return null;
         }
     }
@@ -92,6 +93,23 @@ static partial class Layouts
         AddButton("TeaserSubscribe", go.transform, actions, nameof(TeaserActions.OnButtonPressed));
         AddButton("TeaserBack", go.transform, actions, nameof(TeaserActions.OnBackPressed));
         return go;
+    }
+
+    static GameObject Puzzle()
+    {
+        var root = Node("PuzzleTest");
+        root.AddComponent<Canvas>();
+        var quiz = root.AddComponent<PuzzleTest>();
+        quiz.mainCanvasGroup = root.AddComponent<CanvasGroup>();
+        quiz.pieces = new PuzzleTest.Piece[4];
+        for (int i = 0; i < 4; i++)
+        {
+            var piece = Node("Piece" + i, root.transform);
+            quiz.pieces[i] = new PuzzleTest.Piece { image = piece.AddComponent<Image>(), canvasGroup = piece.AddComponent<CanvasGroup>(), button = piece.AddComponent<Button>() };
+        }
+        quiz.correctParticles = Node("CorrectParticles");
+        quiz.animationController = Add<FTRuntime.SwfClipController>("Character", quiz);
+        return root;
     }
 
     static GameObject Subscription()

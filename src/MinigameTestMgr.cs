@@ -1,0 +1,44 @@
+using UnityEngine;
+
+/// <summary>
+/// Opens the picture quiz after a video, where the config turns it on and the video teaches at
+/// least four words.
+/// </summary>
+public class MinigameTestMgr
+{
+    const string FEATURE_MINIGAME_TEST = "minigameTest";
+    const string RESOURCE_PREFAB = "MinigameTest/PuzzleTest";
+
+    static MinigameTestMgr m_instance;
+
+    MinigameTest m_minigame;
+
+    public static MinigameTestMgr GetInstance()
+    {
+        if (m_instance == null)
+        {
+            m_instance = new MinigameTestMgr();
+        }
+        return m_instance;
+    }
+
+    /// <summary>Whether the quiz opened, at the config's level.</summary>
+    public bool TryCreate(ActivityInterface activity)
+    {
+        JSON feature = ConfigJSONReader.getFeature(FEATURE_MINIGAME_TEST);
+        if (!feature.ToBoolean("enabled") || activity.words.Count < 4)
+        {
+            return false;
+        }
+
+        m_minigame = Object.Instantiate(ResourcesMgr.instance.LoadFromResources<MinigameTest>(RESOURCE_PREFAB));
+        m_minigame.Init(feature.ToInt("level"), activity);
+        return true;
+    }
+
+    public void Close()
+    {
+        Object.Destroy(m_minigame.gameObject);
+        m_minigame = null;
+    }
+}
