@@ -41,9 +41,13 @@ public class ActivityInterface
         DownloaderMgr.GetInstance().Download(ContentURL, request => { });
     }
 
-    /// <summary>A game runs outside this program: the app's screen becomes the activity's.</summary>
+    /// <summary>A game runs outside this program: the app's screen becomes the activity's and the
+    /// home is hidden until AppController.ExitGame.</summary>
     public virtual void EnterActivity(bool autoplayed)
     {
         AppController.GetInstance().appScreen = AppScreen.Activity;
+        UIMgr.GetInstance().GetController<IHome>().gameObject.SetActive(false);
+        ActivityPlaylistMgr.GetInstance().Enter(this);
+        DebugSystem.Log("Game " + ID + " entered" + (autoplayed ? " by autoplay" : ""));
     }
 }

@@ -10,12 +10,21 @@ public enum AppScreen
 }
 
 /// <summary>
-/// The game's start, in the Main scene: loads the config, texts and catalogue, reads the account
-/// and creates the subscription.
+/// The game's start, in the Main scene: loads the config, texts and catalogue, reads the account,
+/// creates the subscription and shows the home of the current mode. This program holds the kids
+/// home only: the educators home is outside it, so nothing is shown in that mode.
 /// </summary>
 public class AppController : MonoBehaviour
 {
     const string LAST_ACTIVITY = "LastActivity";
+    const string HOME_MODE = "HomeMode";
+    const string KIDS_HOME = "UI/KidsMode";
+
+    public enum HomeMode
+    {
+        Kids,
+        Educators
+    }
 
     static AppController m_instance;
 
@@ -46,6 +55,42 @@ public class AppController : MonoBehaviour
     void Start()
     {
         SubscriptionController.Create();
+        ShowHome();
+    }
+
+    void ShowHome()
+    {
+        if (PlayerPrefs.GetInt(HOME_MODE) == (int)HomeMode.Kids)
+        {
+            Instantiate(ResourcesMgr.instance.LoadFromResources<IHome>(KIDS_HOME));
+        }
+    }
+
+    /// <summary>Tears the current home down and shows the other mode's, keeping the mode.</summary>
+    public void SwitchHomeMode()
+    {
+        IHome home = UIMgr.GetInstance().GetController<IHome>();
+        if (home != null)
+        {
+            home.Destroy();
+        }
+
+        PlayerPrefs.SetInt(HOME_MODE, 1 - PlayerPrefs.GetInt(HOME_MODE));
+        ShowHome();
+    }
+
+    /// <summary>How an activity returns: the home is shown again and the playlist exits.</summary>
+    public void ExitGame(bool fullScreen)
+    {
+        appScreen = AppScreen.Home;
+
+        IHome home = UIMgr.GetInstance().GetController<IHome>();
+        if (home != null)
+        {
+            home.Show();
+        }
+
+        ActivityPlaylistMgr.GetInstance().Exit(fullScreen);
     }
 
     void LoadCatalogue(string serialized)

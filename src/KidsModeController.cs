@@ -596,6 +596,7 @@ public class KidsModeController : IHome
                     break;
                 case "show_forparents":
                 case "select_topic":
+                    DeepLinkMgr.GetInstance().ConsumeDeeplink();
                     GoToEducatorsMode();//Go to launcher
                     break;
                 case "paywall":
@@ -934,7 +935,7 @@ public class KidsModeController : IHome
         Events.SetContextParam(Events.Context.Subscription, Events.Parameter.Feature, feature);
         
         // Abrimos opciones de compra
-        if (NetworkMgr.GetInstance().HasInternetConnection() && !MonkiManager.GetInstance().user.Subscribed)
+        if (NetworkMgr.GetInstance().HasInternetConnection() && !RalrezoManager.GetInstance().user.Subscribed)
         {
             SubscriptionController.GetInstance().Show(parentalControl, SubscriptionScreen.Name.PayMain, productId);
         }

@@ -12,6 +12,7 @@ public class MinigameTestMgr
     static MinigameTestMgr m_instance;
 
     MinigameTest m_minigame;
+    KidsModeController m_home;
 
     public static MinigameTestMgr GetInstance()
     {
@@ -20,6 +21,28 @@ public class MinigameTestMgr
             m_instance = new MinigameTestMgr();
         }
         return m_instance;
+    }
+
+    /// <summary>While a quiz is open, the home's autoplay is paused, also when the home selects
+    /// another item behind it.</summary>
+    public void SubscribeEvents(KidsModeController home)
+    {
+        m_home = home;
+        home.scroll.OnActivitySelected += OnActivitySelected;
+    }
+
+    public void UnsubscribeEvents(KidsModeController home)
+    {
+        home.scroll.OnActivitySelected -= OnActivitySelected;
+        m_home = null;
+    }
+
+    void OnActivitySelected(ActivityInterface activity)
+    {
+        if (m_minigame != null)
+        {
+            m_home.PauseAutoplay();
+        }
     }
 
     /// <summary>Whether the quiz opened, at the config's level.</summary>
@@ -33,6 +56,11 @@ public class MinigameTestMgr
 
         m_minigame = Object.Instantiate(ResourcesMgr.instance.LoadFromResources<MinigameTest>(RESOURCE_PREFAB));
         m_minigame.Init(feature.ToInt("level"), activity);
+
+        if (m_home != null)
+        {
+            m_home.PauseAutoplay();
+        }
         return true;
     }
 
@@ -40,5 +68,10 @@ public class MinigameTestMgr
     {
         Object.Destroy(m_minigame.gameObject);
         m_minigame = null;
+
+        if (m_home != null)
+        {
+            m_home.PlayAutoplay();
+        }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-ins for the device services: the share sheet, the UXCam session recorder and the analytics
-// service. Each writes what it was asked to the log.
+// Stand-ins for the device services: the share sheet, the UXCam session recorder, the push
+// permission request and the analytics service. Each writes what it was asked to the log.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -12,6 +12,11 @@ public static class SocialShare
 public static class UXCam
 {
     public static void OccludeSensitiveScreen(bool occlude) => Debug.Log("UXCam occludes the screen: " + occlude);
+}
+
+public static class PushNotifications
+{
+    public static void RequestPermission() => Debug.Log("Push permission requested");
 }
 
 public static class AnalyticsService

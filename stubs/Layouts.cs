@@ -20,6 +20,10 @@ static partial class Layouts
             case "UI/Teaser": return Teaser;
             case "UI/UI - New Content": return NewContent;
             case "MinigameTest/PuzzleTest": return Puzzle;
+            case "UI/KidsMode": return KidsMode;
+            case "UI/OfflinePopup": return () => Popup<OfflinePopupController>("OfflinePopup", UIPopupName.OfflinePopup);
+            case "UI/RateUsReward": return () => Popup<RateUsRewardController>("RateUsReward", UIPopupName.RateUsReward);
+            case "UI/Referral": return () => Popup<ReferralController>("Referral", UIPopupName.Referral);
             default: return null;
         }
     }

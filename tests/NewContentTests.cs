@@ -77,6 +77,8 @@ public class NewContentTests
         App.Start();
         var order = new List<string>();
         void Download(string file) => DownloaderMgr.GetInstance().Download("https://content.server/" + file, r => order.Add(file));
+        Host.Run(1f);
+        DownloaderMgr.GetInstance().SetNewDownloadsPriority(false);
         Download("a"); Download("b"); Download("c");
         Host.Run(0.1f);
         DownloaderMgr.GetInstance().SetNewDownloadsPriority(true);
