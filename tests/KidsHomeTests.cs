@@ -18,6 +18,12 @@ public class KidsHomeTests
         App.Click("TutorialSkip");
     }
 
+    static void WithoutOffers(JsonNode config)
+    {
+        config["features"]["rateUsReward"]["enabled"] = false;
+        config["features"]["referral"]["enabled"] = false;
+    }
+
     static void Right(int times = 1)
     {
         for (int i = 0; i < times; i++) App.Click("RightArrow");
@@ -228,16 +234,18 @@ public class KidsHomeTests
         App.Click("Premium");
         App.Gate(true);
         Assert.True(SubscriptionController.GetInstance().components.canvas.enabled);
-        Start(config => config["experiments"] = new JsonArray("EID237"));
+        Start(config =>
+        {
+            WithoutOffers(config);
+            config["experiments"] = new JsonArray("EID237");
+        });
         Right();
         Offline(true);
         App.Click("OfflinePopupClose");
         App.Click("Premium");
         App.Gate(true);
-        Assert.False(Shown("RateUsReward"));
+        Assert.False(App.Logged("Store: the purchase"));
         Offline(false);
-        PlayerPrefs.SetInt("rateUsRewardShown", 1);
-        PlayerPrefs.SetInt("referralShown", 1);
         App.Click("Premium");
         App.Gate(true);
         Assert.True(App.Logged("Store: the purchase of year ended Cancelled"));
@@ -282,7 +290,7 @@ public class KidsHomeTests
     [Fact]
     public void APurchaseFromTheHomeReselectsTheItemNowPlayable()
     {
-        Start(config => { config["features"]["rateUsReward"]["enabled"] = false; config["features"]["referral"]["enabled"] = false; });
+        Start(WithoutOffers);
         Right(3);
         Assert.True(Shown("PremiumBackground") && Shown("Lock"));
         App.Click("Premium");
