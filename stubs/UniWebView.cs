@@ -32,7 +32,6 @@ public class UniWebView : MonoBehaviour
 
     public UniWebViewEdgeInsets insets;
     public string currentUrl { get; private set; }
-    public bool shown { get; private set; }
     string m_loading;
 
     public void Load(string url)
@@ -41,7 +40,8 @@ public class UniWebView : MonoBehaviour
         else m_loading = url;
     }
 
-    public void Show() => shown = true;
+    /// <summary>Nothing is drawn here.</summary>
+    public void Show() { }
 
     /// <summary>The user closes the view: it goes when the app agrees.</summary>
     public void Close()

@@ -13,7 +13,6 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero => new Vector2(0, 0);
-        public float magnitude => (float)Math.Sqrt(x * x + y * y);
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
@@ -63,9 +62,6 @@ namespace UnityEngine
         public static int Min(int a, int b) => Math.Min(a, b);
         public static float Max(float a, float b) => Math.Max(a, b);
         public static int Max(int a, int b) => Math.Max(a, b);
-        public static float Abs(float f) => Math.Abs(f);
-        public static float Clamp01(float f) => Math.Clamp(f, 0, 1);
-        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     }
 
     public static class Random
@@ -128,7 +124,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Application.Log(message?.ToString(), LogType.Log);
-        public static void LogWarning(object message) => Application.Log(message?.ToString(), LogType.Warning);
         public static void LogError(object message) => Application.Log(message?.ToString(), LogType.Error);
     }
 
@@ -136,12 +131,10 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, object> s_values = new Dictionary<string, object>();
-        public static bool HasKey(string key) => s_values.ContainsKey(key);
         public static string GetString(string key, string defaultValue = "") => s_values.TryGetValue(key, out object v) ? (string)v : defaultValue;
         public static void SetString(string key, string value) => s_values[key] = value;
         public static int GetInt(string key, int defaultValue = 0) => s_values.TryGetValue(key, out object v) ? (int)v : defaultValue;
         public static void SetInt(string key, int value) => s_values[key] = value;
-        public static void Save() { }
     }
 
     public sealed class TextAsset : Object
@@ -259,7 +252,7 @@ namespace UnityEngine
     public class Rigidbody2D : MonoBehaviour
     {
         public bool isKinematic;
-        public float mass = 1, drag, angularDrag, gravityScale = 1;
+        public float mass = 1, drag, gravityScale = 1;
         public Vector2 velocity;
         public float angularVelocity;
 
@@ -277,7 +270,6 @@ namespace UnityEngine
             if (isKinematic) return;
             float dt = Time.fixedDeltaTime;
             velocity = (velocity + new Vector2(0, -9.81f * gravityScale * dt)) * (1 / (1 + drag * dt));
-            angularVelocity *= 1 / (1 + angularDrag * dt);
             transform.localPosition += (Vector3)(velocity * dt);
             transform.localEulerAngles += new Vector3(0, 0, angularVelocity * dt);
         }

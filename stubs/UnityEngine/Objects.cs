@@ -51,8 +51,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => m_components.OfType<T>().FirstOrDefault();
-        public T GetComponentInChildren<T>() =>
-            GetComponent<T>() is T own && own != null ? own : transform.m_children.Select(c => c.gameObject.GetComponentInChildren<T>()).FirstOrDefault(c => c != null);
 
         public T AddComponent<T>() where T : Component
         {
@@ -78,7 +76,6 @@ namespace UnityEngine
         public Transform transform => m_gameObject.transform;
         public override string name { get => m_gameObject.name; set => m_gameObject.name = value; }
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
     }
 
     public class Behaviour : Component

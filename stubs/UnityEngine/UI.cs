@@ -28,7 +28,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction> m_calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => m_calls.Add(call);
-        public void RemoveListener(UnityAction call) => m_calls.Remove(call);
 
         public void AddPersistentListener(Object target, string methodName, params object[] arguments) =>
             persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, arguments = arguments });
@@ -57,7 +56,7 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData
     {
-        public Vector2 position, pressPosition, delta;
+        public Vector2 delta;
         public PointerEventData(EventSystem eventSystem) { }
     }
 
