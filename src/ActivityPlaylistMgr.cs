@@ -33,6 +33,11 @@ public class ActivityPlaylistMgr
         m_completed = true;
     }
 
+    public bool IsCompleted()
+    {
+        return m_completed;
+    }
+
     public void Exit(bool fullScreen)
     {
         OnExit?.Invoke(m_activity, m_completed, fullScreen);

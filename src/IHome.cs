@@ -30,6 +30,10 @@ public abstract class IHome : MonoBehaviour
 
         SetupEventContext();
         Setup();
+        // After the home's own handlers: a purchase takes the locks off at once, and a deep link
+        // held while a game ran runs once the game has returned.
+        SubscriptionController.OnFinishSuccessful += RefreshUI;
+        ActivityPlaylistMgr.GetInstance().OnExit += RunHeldDeepLink;
         SendEnterEvent();
         RunDeepLink();
     }
@@ -37,6 +41,13 @@ public abstract class IHome : MonoBehaviour
     void OnDestroy()
     {
         DeepLinkMgr.GetInstance().OnDeeplinkReceived -= RunDeepLink;
+        SubscriptionController.OnFinishSuccessful -= RefreshUI;
+        ActivityPlaylistMgr.GetInstance().OnExit -= RunHeldDeepLink;
+    }
+
+    void RunHeldDeepLink(ActivityInterface activity, bool completed, bool fullScreen)
+    {
+        RunDeepLink();
     }
 
     protected abstract void SetupOnAwake();
@@ -63,7 +74,7 @@ public abstract class IHome : MonoBehaviour
 
     public bool IsActivityPlayable(ActivityInterface activity)
     {
-        return !activity.Premium || RalrezoManager.GetInstance().user.Subscribed;
+        return activity != null && (!activity.Premium || RalrezoManager.GetInstance().user.Subscribed);
     }
 
     /// <summary>Asks for the push permission once per install.</summary>

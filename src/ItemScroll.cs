@@ -11,6 +11,9 @@ public class ItemScroll : MonoBehaviour
 {
     public LazyloadingComponent itemPrefab;
 
+    /// <summary>The index of the row's selected item.</summary>
+    public int selected;
+
     List<ActivityInterface> m_all = new List<ActivityInterface>();
     List<ActivityInterface> m_items = new List<ActivityInterface>();
     List<LazyloadingComponent> m_icons = new List<LazyloadingComponent>();
@@ -60,8 +63,11 @@ public class ItemScroll : MonoBehaviour
         ShowItems(m_all);
     }
 
+    /// <summary>The selected item stays selected where it is still shown; else the item now at its
+    /// place, or the last.</summary>
     void ShowItems(List<ActivityInterface> items)
     {
+        ActivityInterface kept = GetItem(selected);
         m_icons.ForEach(icon => Destroy(icon.gameObject));
         m_icons.Clear();
         m_items = new List<ActivityInterface>(items);
@@ -74,6 +80,7 @@ public class ItemScroll : MonoBehaviour
             icon.Load();
             m_icons.Add(icon);
         }
+        selected = IndexOf(kept) >= 0 ? IndexOf(kept) : Mathf.Max(0, Mathf.Min(selected, m_items.Count - 1));
         RefreshUI();
     }
 

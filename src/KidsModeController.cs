@@ -703,7 +703,10 @@ public class KidsModeController : IHome
     {
         // The mouth elements fade out here and fade back in from OnActivitySelected.
         view.DoMouthElementsFade(0f, .2f);
+        // Exiting the playing video does not make the selection that follows an automatic one.
+        bool actionFromUser = m_actionFromUser;
         ExitPlayingActivity();
+        m_actionFromUser = actionFromUser;
         ChangePreviewMode(PreviewMode.NONE);
         kidsVideo.Stop();
         StopAutoplay();

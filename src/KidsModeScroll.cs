@@ -21,7 +21,6 @@ public class KidsModeScroll : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
     public event Action OnDragStop;
 
     int m_current = ACTIVITIES;
-    int[] m_selected = new int[2];
     List<int> m_lockedScrolls = new List<int>();
     float m_dragDistance;
 
@@ -44,14 +43,21 @@ public class KidsModeScroll : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
         GoTo(Mathf.Max(0, Current.IndexOf(last)), false);
     }
 
+    /// <summary>Where the history row reordered under the selection and left it first, the selected
+    /// item is selected again.</summary>
     public void GoNext(bool animated)
     {
-        GoTo(m_selected[m_current] + (m_current == HISTORY ? -1 : 1), animated);
+        GoTo(Mathf.Max(0, Mathf.Min(Neighbour(1), Current.GetItemsCount() - 1)), animated);
     }
 
     public void GoPrevious()
     {
-        GoTo(m_selected[m_current] + (m_current == HISTORY ? 1 : -1), true);
+        GoTo(Neighbour(-1), true);
+    }
+
+    int Neighbour(int step)
+    {
+        return Current.selected + (m_current == HISTORY ? -step : step);
     }
 
     public void GoTo(ActivityInterface activity, bool animated = true)
@@ -64,7 +70,7 @@ public class KidsModeScroll : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
     {
         if (Current.GetItem(index) != null)
         {
-            m_selected[m_current] = index;
+            Current.selected = index;
             OnActivitySelected?.Invoke(Current.GetItem(index));
         }
     }
@@ -86,7 +92,7 @@ public class KidsModeScroll : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
 
     public ActivityInterface GetCurrentActivity()
     {
-        return Current.GetItem(m_selected[m_current]);
+        return Current.GetItem(Current.selected);
     }
 
     public int GetCurrentIndex()
@@ -96,12 +102,12 @@ public class KidsModeScroll : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
 
     public bool IsFirstSelected()
     {
-        return m_selected[m_current] == 0;
+        return Current.selected == 0;
     }
 
     public bool IsLastSelected()
     {
-        return m_selected[m_current] >= Current.GetItemsCount() - 1;
+        return Current.selected >= Current.GetItemsCount() - 1;
     }
 
     public void AddLockedScroll(int index)
@@ -129,25 +135,21 @@ public class KidsModeScroll : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
         KeepSelection(scroll => scroll.Restore());
     }
 
-    /// <summary>The selected item stays selected where it is still shown; else the item now at its
-    /// place, or the last, is selected.</summary>
+    /// <summary>Where the selected item left the scroll, the home tears its preview down and selects
+    /// the item now at its place; an emptied scroll hides the video too.</summary>
     void KeepSelection(Action<ItemScroll> change)
     {
         ActivityInterface selected = GetCurrentActivity();
         Array.ForEach(scrolls, change);
 
-        for (int i = 0; i < scrolls.Length; i++)
+        if (GetCurrentActivity() != selected)
         {
-            m_selected[i] = Mathf.Max(0, Mathf.Min(m_selected[i], scrolls[i].GetItemsCount() - 1));
-        }
-
-        if (Current.IndexOf(selected) >= 0)
-        {
-            m_selected[m_current] = Current.IndexOf(selected);
-        }
-        else
-        {
-            GoTo(m_selected[m_current], false);
+            KidsModeController home = UIMgr.GetInstance().GetController<KidsModeController>();
+            home.SelectActivity(GetCurrentActivity());
+            if (GetCurrentActivity() == null)
+            {
+                home.kidsVideo.Hide();
+            }
         }
     }
 
@@ -167,16 +169,15 @@ public class KidsModeScroll : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
         m_dragDistance += eventData.delta.x;
     }
 
-    /// <summary>Dragging to the left brings the next item, to the right the previous one.</summary>
+    /// <summary>Dragging to the left selects the next item, to the right the previous one, through the
+    /// home as the user's choice.</summary>
     public void OnEndDrag(PointerEventData eventData)
     {
-        if (m_dragDistance < -KidsModeController.SCROLL_THRESHOLD)
+        int step = m_dragDistance < -KidsModeController.SCROLL_THRESHOLD ? 1 : m_dragDistance > KidsModeController.SCROLL_THRESHOLD ? -1 : 0;
+        ActivityInterface neighbour = step == 0 ? null : Current.GetItem(Neighbour(step));
+        if (neighbour != null)
         {
-            GoNext(true);
-        }
-        else if (m_dragDistance > KidsModeController.SCROLL_THRESHOLD)
-        {
-            GoPrevious();
+            UIMgr.GetInstance().GetController<KidsModeController>().SelectActivity(neighbour, true);
         }
         OnDragStop?.Invoke();
     }

@@ -68,7 +68,6 @@ public abstract class MinigameTest : MonoBehaviour
 
     void Start()
     {
-        SetEventsParameters();
         SendEnterEvent();
     }
 
@@ -192,6 +191,7 @@ public abstract class MinigameTest : MonoBehaviour
     {
         // Use default loaded and inloaded audios
         AudioEngine.instance.defaultFromBundle = false;
+        SetEventsParameters();
 
         // Minigame
         Setup(level, activity);

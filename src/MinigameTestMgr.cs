@@ -45,11 +45,12 @@ public class MinigameTestMgr
         }
     }
 
-    /// <summary>Whether the quiz opened, at the config's level.</summary>
+    /// <summary>Whether the quiz opened, at the config's level: only after a video played to its
+    /// end, and never over another quiz.</summary>
     public bool TryCreate(ActivityInterface activity)
     {
         JSON feature = ConfigJSONReader.getFeature(FEATURE_MINIGAME_TEST);
-        if (!feature.ToBoolean("enabled") || activity.words.Count < 4)
+        if (m_minigame != null || !ActivityPlaylistMgr.GetInstance().IsCompleted() || !feature.ToBoolean("enabled") || activity.words.Count < 4)
         {
             return false;
         }

@@ -18,8 +18,6 @@ static partial class Layouts
         home.animations.selectImage = home.selectImage.transform;
         home.leftArrow = AddButton("LeftArrow", root.transform, actions, nameof(KidsModeActions.OnLeftArrowPressed));
         home.rightArrow = AddButton("RightArrow", root.transform, actions, nameof(KidsModeActions.OnRightArrowPressed));
-        AddButton("Play", root.transform, actions, nameof(KidsModeActions.OnPlayPressed));
-        AddButton("Premium", root.transform, actions, nameof(KidsModeActions.OnPremiumPressed));
         AddButton("Parents", root.transform, actions, nameof(KidsModeActions.OnParentsPressed));
         var change = home.changeScrollButton = AddButton("HistorySwitch", root.transform, actions, nameof(KidsModeActions.OnHistoryPressed)).gameObject.AddComponent<ChangeScrollButtonController>();
         change.historyIcon = Node("HistoryIcon", change);
@@ -39,9 +37,9 @@ static partial class Layouts
         home.kidsVideo = Add<KidsVideoController>("Video", view.canvasSmallScreen);
         home.kidsVideo.player = home.kidsVideo.gameObject.AddComponent<VideoPlayer>();
         home.kidsVideo.screen = AddButton("VideoScreen", home.kidsVideo, home.kidsVideo, nameof(KidsVideoController.ToggleScreenMode));
-        home.videoMode = AddPreview("Video", view, true);
-        home.interactableMode = AddPreview("Game", view, true);
-        home.premiumMode = AddPreview("Premium", view, false);
+        home.videoMode = AddPreview("Video", view, actions, false);
+        home.interactableMode = AddPreview("Game", view, actions, false);
+        home.premiumMode = AddPreview("Premium", view, actions, true);
 
         home.tutorial = Add<KidsModeTutorial>("Tutorial", root.transform);
         home.tutorial.controller = home;
@@ -49,10 +47,12 @@ static partial class Layouts
         return root;
     }
 
-    static Preview AddPreview(string name, KidsModeView view, bool titled)
+    /// <summary>A preview with Play and its title, or for a locked item the Premium button.</summary>
+    static Preview AddPreview(string name, KidsModeView view, KidsModeActions actions, bool premium)
     {
         var content = new Preview.Content { background = Node(name + "Background", view.previewCanvasBackground, false), foreground = Node(name + "Foreground", view.previewCanvasForeground, false) };
-        if (titled) content.title = AddText(name + "Title", content.foreground.transform);
+        if (!premium) content.title = AddText(name + "Title", content.foreground.transform);
+        AddButton(premium ? "Premium" : "Play", content.foreground.transform, actions, premium ? nameof(KidsModeActions.OnPremiumPressed) : nameof(KidsModeActions.OnPlayPressed));
         return new Preview { content = new[] { content } };
     }
 

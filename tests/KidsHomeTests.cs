@@ -24,9 +24,10 @@ public class KidsHomeTests
         config["features"]["referral"]["enabled"] = false;
     }
 
+    /// <summary>Presses the right arrow, or for a negative count the left one.</summary>
     static void Right(int times = 1)
     {
-        for (int i = 0; i < times; i++) App.Click("RightArrow");
+        for (int i = 0; i < Math.Abs(times); i++) App.Click(times > 0 ? "RightArrow" : "LeftArrow");
         Host.Run(0.1f);
     }
 
@@ -89,6 +90,9 @@ public class KidsHomeTests
         App.Start(config => { PlayerPrefs.SetInt("TutorialDone", 1); Application.internetReachability = NetworkReachability.NotReachable; });
         Assert.True(Shown("OfflinePopup"));
         Assert.Equal(0, App.Find("ActivitiesScroll").transform.childCount);
+        App.Click("OfflinePopupClose");
+        Host.Run(9f);
+        Assert.False(Shown("VideoBackground") || Shown("Play") || Home.kidsVideo.player.isPlaying);
     }
 
     [Fact]
@@ -101,8 +105,11 @@ public class KidsHomeTests
         Assert.Equal("https://content.server/blank.png", Home.kidsVideo.player.url);
         Right();
         Assert.True(Shown("VideoBackground") && !Home.kidsVideo.player.isLooping);
+        Host.Run(13f);
         Drag(-300);
         Assert.Equal("g_shapes", Current);
+        Assert.Equal("v_fruits", ActivityHistoryMgr.GetInstance().GetHistory().Single().ID);
+        Assert.True(App.Logged("activity_select {source=horizontal_scroll, activity=g_shapes"));
         Assert.True(Shown("PremiumBackground") && !Shown("VideoScreen"));
         Drag(-100);
         Assert.Equal("g_shapes", Current);
@@ -122,15 +129,18 @@ public class KidsHomeTests
         Host.Run(9f);
         Assert.False(App.Logged("Game g_colors entered"));
         App.Click("TutorialSkip");
+        App.Click("VideoScreen");
+        Host.Run(9f);
+        App.Click("VideoScreen");
+        Assert.False(App.Logged("Game g_colors entered"));
         Right(2);
+        App.Click("Premium");
+        App.Gate(false);
         Host.Run(9f);
         Assert.False(App.Logged("Game g_shapes entered"));
-        App.Click("LeftArrow");
-        App.Click("LeftArrow");
-        App.Click("VideoScreen");
-        Host.Run(9f);
-        App.Click("VideoScreen");
         App.Click("Premium");
+        App.Click("LeftArrow");
+        App.Click("LeftArrow");
         Host.Run(9f);
         Assert.False(App.Logged("Game g_colors entered"));
         App.Gate(false);
@@ -161,28 +171,30 @@ public class KidsHomeTests
     }
 
     [Fact]
-    public void AVideoPlayedToItsEndEntersHistoryAndOffersTheQuiz()
+    public void OnlyAVideoPlayedToItsEndOffersTheQuizAndOnlyOneAtATime()
     {
         Start();
         VideoPlayer.hostLength = 13;
+        Right();
+        App.Click("LeftArrow");
+        Assert.False(Shown("PuzzleTest"));
         App.Click("Play");
         Host.Run(13.1f);
         Assert.False(Home.kidsVideo.IsFullScreen());
-        Assert.Equal("v_farm", ActivityHistoryMgr.GetInstance().GetHistory().Single().ID);
-        Assert.True(Shown("PuzzleTest"));
+        Assert.True(Shown("PuzzleTest") && App.Logged("minigame_test_enter {activity=v_farm,"));
         Assert.Equal("g_colors", Current);
         Host.Run(9f);
         Assert.False(App.Logged("Game g_colors entered"));
-        Right(2);
-        VideoPlayer.hostLength = 11;
-        Host.Run(11.1f);
-        Assert.Single(ActivityHistoryMgr.GetInstance().GetHistory());
+        Right();
+        Host.Run(13.1f);
+        Assert.Single(App.Log, l => l.Contains("minigame_test_enter"));
     }
 
     [Fact]
     public void HistoryUnlocksWithItsFirstEntryAndItsArrowsAreMirrored()
     {
         Start();
+        Host.Run(12.5f);
         foreach (int step in new[] { 1, 4 })
         {
             Right(step);
@@ -197,7 +209,14 @@ public class KidsHomeTests
         Assert.False(Interactable("RightArrow"));
         App.Click("LeftArrow");
         Assert.Equal("g_colors", Current);
+        App.Click("Play");
+        AppCtl.ExitGame(false);
+        Assert.Equal("g_colors", Current);
+        Right(-2);
         Assert.False(Interactable("LeftArrow"));
+        Host.Run(12.5f);
+        Right();
+        Assert.True(Current == "v_farm" && Shown("VideoBackground"));
         App.Click("HistorySwitch");
         Assert.False(Home.IsOnHistory());
         Assert.Equal("v_farm", Current);
@@ -220,6 +239,7 @@ public class KidsHomeTests
     public void PremiumOpensRateUsThenReferralThenThePaywallBehindTheGateWhenOnline()
     {
         Start();
+        Right(3);
         App.Click("Premium");
         App.Gate(false);
         Assert.False(Shown("RateUsReward"));
@@ -233,19 +253,20 @@ public class KidsHomeTests
         }
         App.Click("Premium");
         App.Gate(true);
-        Assert.True(SubscriptionController.GetInstance().components.canvas.enabled);
+        Assert.True(Shown("PayMain") && UIMgr.GetInstance().CurrentPopup == UIPopupName.Premium);
         Start(config =>
         {
             WithoutOffers(config);
             config["experiments"] = new JsonArray("EID237");
         });
-        Right();
-        Offline(true);
-        App.Click("OfflinePopupClose");
+        Right(3);
         App.Click("Premium");
+        Offline(true);
         App.Gate(true);
-        Assert.False(App.Logged("Store: the purchase"));
+        Assert.NotEqual(UIPopupName.Premium, UIMgr.GetInstance().CurrentPopup);
         Offline(false);
+        App.Click("OfflinePopupClose");
+        Right(2);
         App.Click("Premium");
         App.Gate(true);
         Assert.True(App.Logged("Store: the purchase of year ended Cancelled"));
@@ -257,6 +278,12 @@ public class KidsHomeTests
         Start(config => Application.absoluteURL = "app://launch_activity?activity_id=v_sea");
         Assert.Equal("v_sea", Current);
         Assert.Null(DeepLinkMgr.GetInstance().CurrentDeeplink.Action);
+        Application.ActivateDeepLink("app://launch_activity?activity_id=g_count");
+        App.Click("Play");
+        Application.ActivateDeepLink("app://launch_activity?activity_id=v_fruits");
+        Assert.Equal("g_count", Current);
+        AppCtl.ExitGame(false);
+        Assert.Equal("v_fruits", Current);
         Application.ActivateDeepLink("app://paywall?product=month");
         Assert.Equal("month", SubscriptionController.GetInstance().payment.GetProductToBuy().InternalID);
         SubscriptionController.GetInstance().Hide();
@@ -292,7 +319,7 @@ public class KidsHomeTests
     {
         Start(WithoutOffers);
         Right(3);
-        Assert.True(Shown("PremiumBackground") && Shown("Lock"));
+        Assert.True(Shown("PremiumBackground") && Shown("Lock") && !Shown("Play"));
         App.Click("Premium");
         App.Gate(true);
         RalrezoIAP.GetInstance().SetNextPurchaseOutcome(RalrezoIAP.PurchaseStatus.Success);
@@ -300,8 +327,9 @@ public class KidsHomeTests
         Host.Run(0.1f);
         App.Click("Later");
         Host.Run(0.1f);
-        Assert.True(Shown("GameBackground"));
-        Assert.Equal("g_shapes", Current);
+        Assert.True(Shown("GameBackground") && !Shown("Lock"));
+        App.Click("Play");
+        Assert.True(App.Logged("Game g_shapes entered"));
     }
 
     [Fact]

@@ -1,17 +1,17 @@
+using System.Text.Json.Nodes;
 using UnityEngine;
+using UnityEngine.Video;
 
 public class QuizTests
 {
     static int Count(string text) => App.Log.Count(l => l.Contains(text));
 
-    static ActivityInterface Open(string id = "v_farm", int level = 1)
+    /// <summary>Plays the home's video to its end, which offers the quiz.</summary>
+    static void Open(int level = 1, Action<JsonNode> config = null)
     {
-        App.Start(config => config["features"]["minigameTest"]["level"] = level);
-        var video = AppController.GetInstance().GetActivity(id);
-        AppController.GetInstance().SetLastActivity(video);
-        Assert.True(MinigameTestMgr.GetInstance().TryCreate(video));
-        Host.Run(1.2f);
-        return video;
+        App.Start(c => { c["features"]["minigameTest"]["level"] = level; VideoPlayer.hostLength = 1; config?.Invoke(c); });
+        App.Click("TutorialSkip");
+        Host.Run(2.1f);
     }
 
     /// <summary>Picks the pieces in order until one is right; returns the picks made.</summary>
@@ -87,10 +87,9 @@ public class QuizTests
     [Fact]
     public void TheQuizIsRefusedWithFewerThanFourWordsOrWhenTurnedOff()
     {
-        App.Start();
-        Assert.False(MinigameTestMgr.GetInstance().TryCreate(AppController.GetInstance().GetActivity("v_hello")));
-        App.Start(config => config["features"]["minigameTest"]["enabled"] = false);
-        Assert.False(MinigameTestMgr.GetInstance().TryCreate(AppController.GetInstance().GetActivity("v_farm")));
+        Open(config: c => Application.absoluteURL = "app://launch_activity?activity_id=v_hello");
+        Assert.Null(GameObject.Find("PuzzleTest"));
+        Open(config: c => c["features"]["minigameTest"]["enabled"] = false);
         Assert.Null(GameObject.Find("PuzzleTest"));
     }
 }
