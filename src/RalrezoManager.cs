@@ -29,6 +29,9 @@ public class RalrezoManager
                 account.serialized = text;
                 user.id = account.ToString("id");
                 user.Subscribed = account.ToBoolean("subscribed");
+                user.adGroupCode = account.ToString("adGroupCode");
+                user.fromInvitation = account.ToBoolean("fromInvitation");
+                user.TrialEnjoyed = account.ToBoolean("trialEnjoyed");
             }
 
             if (callback != null)

@@ -12,6 +12,10 @@ public class RalrezoAPI
     /// <summary>The carrier's payment page: a setting pointing at this machine.</summary>
     public static string carrierPage = "http://localhost:8080/carrier/pay";
 
+    /// <summary>The account's ad group, invitation and trial: settings, empty and false unless set.</summary>
+    public static string adGroupCode = "";
+    public static bool fromInvitation, trialEnjoyed;
+
     static RalrezoAPI m_instance;
     string m_id = Guid.NewGuid().ToString("N").Substring(0, 8);
     internal bool m_subscribed;
@@ -24,7 +28,7 @@ public class RalrezoAPI
         callback(error == 0, error == 0 ? JsonSerializer.Serialize(body) : "", error == 0 ? new int[0] : new[] { error });
     });
 
-    public void GetCurrentUser(Callback callback) => Answer(callback, new { id = m_id, subscribed = m_subscribed });
+    public void GetCurrentUser(Callback callback) => Answer(callback, new { id = m_id, subscribed = m_subscribed, adGroupCode, fromInvitation, trialEnjoyed });
 
     /// <summary>The carrier's payment page for the product; an unknown (empty) product is refused.</summary>
     public void VodafoneBuy(string storeId, Callback callback) =>

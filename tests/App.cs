@@ -9,14 +9,16 @@ using UnityEngine.UI;
 
 /// <summary>Starts each test from a fresh app, as a new process would: the program's static fields
 /// go back to their defaults, its type initializers run again, and the Main scene is loaded, with
-/// the shipped config changed where a test asks.</summary>
+/// the shipped config changed where a test asks, the outside settings set before it loads (before),
+/// and no prefs left from the last start unless kept.</summary>
 static class App
 {
     static readonly Type[] Types = typeof(Host).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).ToArray();
     public static List<string> Log = new();
 
-    public static void Start(Action<JsonNode> config = null)
+    public static void Start(Action<JsonNode> config = null, Action before = null, bool keepPrefs = false)
     {
+        if (!keepPrefs) File.Delete(Path.Combine(AppContext.BaseDirectory, "prefs.json"));
         foreach (var t in Types)
             foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
@@ -24,6 +26,7 @@ static class App
             if (t.TypeInitializer != null) unsafe { ((delegate*<void>)t.TypeInitializer.MethodHandle.GetFunctionPointer())(); }
         Log = new();
         Application.logMessageReceived += (message, _, _) => Log.Add(message);
+        before?.Invoke();
         SceneManager.LoadScene("Main");
         if (config != null)
         {

@@ -35,8 +35,7 @@ public class CarrierTests
     [Fact]
     public void AUserWhoEnjoyedTheTrialSeesAndBuysTheFallbackBehindTheGate()
     {
-        App.Start();
-        RalrezoManager.GetInstance().user.TrialEnjoyed = true;
+        App.Start(before: () => RalrezoAPI.trialEnjoyed = true);
         Paywall.Show(true);
         Host.Run(0.1f);
         App.Click("Carrier");

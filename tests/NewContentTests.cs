@@ -38,6 +38,15 @@ public class NewContentTests
     }
 
     [Fact]
+    public void TheNextRunOfAnInstallThatEndedItsTutorialOpensTheGift()
+    {
+        App.Start();
+        App.Click("TutorialSkip");
+        App.Start(keepPrefs: true);
+        Assert.NotNull(NewContentController.instance);
+    }
+
+    [Fact]
     public void AnEmptyGiftStillClosesAndAMissingFileLoadsNothing()
     {
         App.Start();

@@ -26,11 +26,10 @@ public class PaywallTests
         Paywall.Hide();
         Assert.False(Paywall.components.canvas.enabled);
         Assert.False(UIMgr.GetInstance().IsPopupVisible());
-        var user = RalrezoManager.GetInstance().user;
-        user.fromInvitation = true;
+        App.Start(before: () => RalrezoAPI.fromInvitation = true);
         Show();
         Assert.Equal("year_invitation", ProductToBuy);
-        user.adGroupCode = "ag_summer";
+        App.Start(before: () => { RalrezoAPI.fromInvitation = true; RalrezoAPI.adGroupCode = "ag_summer"; });
         Show();
         Assert.Equal("year_adgroup", ProductToBuy);
         Show(product: "month");
@@ -112,6 +111,23 @@ public class PaywallTests
         Assert.False(Paywall.payment.HaveOffer());
         Paywall.payment.SetOnboardingProductToBuy();
         Assert.Equal("month", ProductToBuy);
+    }
+
+    [Fact]
+    public void TheOfferLinkOffersInvitedAndAdGroupUsersTheirOwnOffer()
+    {
+        foreach (string product in new[] { "year_invitation", "year_adgroup" })
+        {
+            App.Start(before: () =>
+            {
+                RalrezoAPI.fromInvitation = true;
+                RalrezoAPI.adGroupCode = product == "year_adgroup" ? "ag_summer" : "";
+                Application.absoluteURL = "app://offer";
+            });
+            Assert.DoesNotContain("product.", App.Text("NewPrice") + App.Text("OfferTerms"));
+            App.Click("BuyOffer");
+            Assert.True(App.Logged("Store: the purchase of " + product + "_offer ended Cancelled"));
+        }
     }
 
     [Fact]

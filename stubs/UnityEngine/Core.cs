@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -127,14 +128,21 @@ namespace UnityEngine
         public static void LogError(object message) => Application.Log(message?.ToString(), LogType.Error);
     }
 
-    /// <summary>Kept in memory for the run.</summary>
+    /// <summary>Kept from one run to the next in prefs.json beside the build output, as a device keeps them.</summary>
     public static class PlayerPrefs
     {
-        static Dictionary<string, object> s_values = new Dictionary<string, object>();
-        public static string GetString(string key, string defaultValue = "") => s_values.TryGetValue(key, out object v) ? (string)v : defaultValue;
-        public static void SetString(string key, string value) => s_values[key] = value;
-        public static int GetInt(string key, int defaultValue = 0) => s_values.TryGetValue(key, out object v) ? (int)v : defaultValue;
-        public static void SetInt(string key, int value) => s_values[key] = value;
+        static string s_file = Path.Combine(AppContext.BaseDirectory, "prefs.json");
+        static Dictionary<string, JsonElement> s_values = File.Exists(s_file) ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(s_file)) : new Dictionary<string, JsonElement>();
+        public static string GetString(string key, string defaultValue = "") => s_values.TryGetValue(key, out JsonElement v) ? v.GetString() : defaultValue;
+        public static void SetString(string key, string value) => Set(key, value);
+        public static int GetInt(string key, int defaultValue = 0) => s_values.TryGetValue(key, out JsonElement v) ? v.GetInt32() : defaultValue;
+        public static void SetInt(string key, int value) => Set(key, value);
+
+        static void Set(string key, object value)
+        {
+            s_values[key] = JsonSerializer.SerializeToElement(value);
+            File.WriteAllText(s_file, JsonSerializer.Serialize(s_values));
+        }
     }
 
     public sealed class TextAsset : Object
