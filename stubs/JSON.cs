@@ -40,7 +40,5 @@ public class JSON
         return e.EnumerateArray().Select(i => typeof(T) == typeof(JSON) ? (T)(object)From(i.GetRawText()) : i.Deserialize<T>()).ToArray();
     }
 
-    public override string ToString() => m_serialized;
-
     static JSON From(string text) => new JSON { serialized = text };
 }

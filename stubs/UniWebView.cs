@@ -5,17 +5,15 @@ using UnityEngine;
 
 public struct UniWebViewEdgeInsets
 {
-    public int top, left, bottom, right;
-    public UniWebViewEdgeInsets(int top, int left, int bottom, int right) { this.top = top; this.left = left; this.bottom = bottom; this.right = right; }
+    public UniWebViewEdgeInsets(int top, int left, int bottom, int right) { }
 }
 
 public class UniWebViewMessage
 {
-    public string rawMessage, path;
+    public string path;
 
     public UniWebViewMessage(string url)
     {
-        rawMessage = url;
         path = url.Substring("uniwebview://".Length).Split('?')[0].TrimEnd('/');
     }
 }

@@ -25,7 +25,7 @@ public class CarrierTests
     public void OnTheCarrierPlatformTheCreatedPaywallShowsEachOptionWithItsTrial()
     {
         StartOnVodafone();
-        Assert.True(Paywall.components.canvas.enabled);
+        Assert.NotNull(GameObject.Find("Vodafone"));
         Assert.Equal(new[] { "4.99€", "47.88€", "13.47€" }, new[] { 0, 1, 2 }.Select(i => App.Text("VodafonePrice" + i)));
         Assert.Equal(new[] { "4.99€ a month", "3.99€ a month", "4.49€ a month" }, new[] { 0, 1, 2 }.Select(i => App.Text("VodafoneTotal" + i)));
         Assert.True(App.Find("VodafoneTrial0").GetComponent<Image>().enabled);
@@ -46,7 +46,7 @@ public class CarrierTests
         Assert.Null(View);
         App.Gate(true);
         Host.Run(0.1f);
-        Assert.True(App.Logged("UniWebView loaded http://localhost:8080/carrier/pay?product=vf.month"));
+        Assert.Contains("UniWebView loaded http://localhost:8080/carrier/pay?product=vf.month", App.Log);
         Assert.False(EventSystem.current.enabled);
     }
 

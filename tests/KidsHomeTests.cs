@@ -171,16 +171,18 @@ public class KidsHomeTests
     }
 
     [Fact]
-    public void OnlyAVideoPlayedToItsEndOffersTheQuizAndOnlyOneAtATime()
+    public void AVideoEntersHistoryPastTheMinimumAndOnlyOnePlayedToItsEndOffersTheQuiz()
     {
         Start();
         VideoPlayer.hostLength = 13;
+        Host.Run(11.5f);
         Right();
         App.Click("LeftArrow");
-        Assert.False(Shown("PuzzleTest"));
+        Assert.False(Shown("PuzzleTest") || ActivityHistoryMgr.GetInstance().ShouldShowHistory());
         App.Click("Play");
         Host.Run(13.1f);
         Assert.False(Home.kidsVideo.IsFullScreen());
+        Assert.Equal("v_farm", ActivityHistoryMgr.GetInstance().GetHistory().Single().ID);
         Assert.True(Shown("PuzzleTest") && App.Logged("minigame_test_enter {activity=v_farm,"));
         Assert.Equal("g_colors", Current);
         Host.Run(9f);

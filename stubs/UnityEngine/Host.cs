@@ -253,7 +253,6 @@ namespace UnityEngine
             {
                 case WaitForSeconds wait: c.m_wakeAt += wait.m_seconds; break;
                 case Coroutine inner: c.m_waitFor = inner; break;
-                case IEnumerator nested: c.m_waitFor = StartCoroutine(c.m_owner, nested); break;
             }
         }
 

@@ -70,7 +70,6 @@ namespace UnityEngine.UI
 {
     public class Graphic : Behaviour
     {
-        public Color color = Color.white;
     }
 
     public class Text : Graphic
@@ -145,7 +144,7 @@ namespace UnityEngine.Networking
 {
     /// <summary>Reads file URLs and paths on this machine; an http(s) URL is read from contentFolder,
     /// the content server's stand-in, at the URL's path.</summary>
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
@@ -158,7 +157,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler = new DownloadHandler();
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest { url = uri };
-        public bool isDone => result != Result.InProgress;
 
         public AsyncOperation SendWebRequest()
         {
@@ -176,13 +174,10 @@ namespace UnityEngine.Networking
             }
             return new AsyncOperation();
         }
-
-        public void Dispose() { }
     }
 
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone => true;
     }
 
     public class DownloadHandler
