@@ -45,9 +45,13 @@ public abstract class IHome : MonoBehaviour
         ActivityPlaylistMgr.GetInstance().OnExit -= RunHeldDeepLink;
     }
 
+    /// <summary>Videos play in the home, so only a game's exit can have held a deep link.</summary>
     void RunHeldDeepLink(ActivityInterface activity, bool completed, bool fullScreen)
     {
-        RunDeepLink();
+        if (!(activity is ActivityVideoRaw))
+        {
+            RunDeepLink();
+        }
     }
 
     protected abstract void SetupOnAwake();

@@ -279,6 +279,7 @@ public class KidsHomeTests
     {
         Start(config => Application.absoluteURL = "app://launch_activity?activity_id=v_sea");
         Assert.Equal("v_sea", Current);
+        Assert.Single(App.Log, l => l.Contains("Deep link opened"));
         Assert.Null(DeepLinkMgr.GetInstance().CurrentDeeplink.Action);
         Application.ActivateDeepLink("app://launch_activity?activity_id=g_count");
         App.Click("Play");
