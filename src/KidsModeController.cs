@@ -498,6 +498,7 @@ public class KidsModeController : IHome
         }
 
         scroll.historyScroll.AddItem(activity);
+        RefreshArrows();
     }
 
     void OnHistoryRemoved(ActivityInterface activity)
@@ -511,6 +512,7 @@ public class KidsModeController : IHome
         }
 
         scroll.historyScroll.RemoveItem(activity);
+        RefreshArrows();
     }
 
     /// <summary>

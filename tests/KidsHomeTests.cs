@@ -193,10 +193,9 @@ public class KidsHomeTests
     }
 
     [Fact]
-    public void HistoryUnlocksWithItsFirstEntryAndItsArrowsAreMirrored()
+    public void HistoryUnlocksWithItsFirstEntryAndItsArrowsAreMirroredAndFollowItsReorder()
     {
         Start();
-        Host.Run(12.5f);
         foreach (int step in new[] { 1, 4 })
         {
             Right(step);
@@ -213,12 +212,14 @@ public class KidsHomeTests
         Assert.Equal("g_colors", Current);
         App.Click("Play");
         AppCtl.ExitGame(false);
-        Assert.Equal("g_colors", Current);
-        Right(-2);
+        Assert.True(Current == "g_colors" && Interactable("LeftArrow"));
+        Right(-1);
         Assert.False(Interactable("LeftArrow"));
-        Host.Run(12.5f);
         Right();
-        Assert.True(Current == "v_farm" && Shown("VideoBackground"));
+        Assert.True(Current == "g_colors" && Shown("GameBackground") && Shown("Play"));
+        App.Click("Play");
+        Assert.Equal(3, App.Log.Count(l => l.Contains("Game g_colors entered")));
+        AppCtl.ExitGame(false);
         App.Click("HistorySwitch");
         Assert.False(Home.IsOnHistory());
         Assert.Equal("v_farm", Current);
