@@ -127,11 +127,13 @@ public class SubscriptionController : MonoBehaviour
     void UnsubscribeEvents()
     {
         RalrezoIAP.GetInstance().OnRequestProductsEvent -= OnPricesRefreshed;
+        RalrezoIAP.GetInstance().OnBuyTryEvent -= OnBuyTry;
     }
 
     public void Show(bool parentalControl, SubscriptionScreen.Name screenName = SubscriptionScreen.Name.PayMain, string productId = null) 
     {
-        // Control Analytics
+        // Control Analytics. A paywall shown again while shown keeps a single listener.
+        RalrezoIAP.GetInstance().OnBuyTryEvent -= OnBuyTry;
         RalrezoIAP.GetInstance().OnBuyTryEvent += OnBuyTry;
         
         UIMgr.GetInstance().CurrentPopup = UIPopupName.Premium;
@@ -243,7 +245,11 @@ public class SubscriptionController : MonoBehaviour
         {
             NetworkMgr.GetInstance().SetInternetConnection(false);
             OfflineModeController.GetInstance().Show(null);
-            Hide();
+            // Only a paywall that was shown is hidden: the first refresh, from Create, opened none.
+            if (components.canvas.enabled)
+            {
+                Hide();
+            }
         }
     }
 

@@ -34,7 +34,7 @@ public class SubscriptionOfferLocalization : MonoBehaviour
     {
         m_payment = SubscriptionController.GetInstance().payment;
         product = m_payment.GetOriginalProduct();
-        productOffer = m_payment.GetOfferFromProduct(product);
+        productOffer = m_payment.GetOfferFromProduct(product) ?? product;
 
         string productId = product.InternalID;
         string offerId = productOffer.InternalID;

@@ -133,10 +133,7 @@ public class SubscriptionPayment : MonoBehaviour
         if (!string.IsNullOrEmpty(productId))
         {
             StoreProduct prod = RalrezoIAP.GetInstance().GetDefaultPlatformStoreProduct(productId);
-            if (prod != null)
-            {
-                m_forcedProduct = prod;
-            }
+            m_forcedProduct = prod;
         }
         else
         {
@@ -235,7 +232,7 @@ public class SubscriptionPayment : MonoBehaviour
 
     public void SetOfferForBuy()
     {
-        SetProductToBuy(controller.payment.GetOfferFromProduct(m_productToBuy));
+        SetProductToBuy(controller.payment.GetOfferFromProduct(m_productToBuy) ?? m_productToBuy);
         controller.RefreshOfferLocalizationComponents();
     }
 
@@ -281,11 +278,12 @@ public class SubscriptionPayment : MonoBehaviour
     string FormatMonthPrice(double price)
     {
         var priceString = price.ToString();
-        if (priceString.Contains("."))
+        var decimalSeparator = System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
+        if (priceString.Contains(decimalSeparator))
         {
             priceString += "00";
             var decimalPrecision = 2;
-            var decimalOffset = priceString.IndexOf(".") + decimalPrecision + 1;
+            var decimalOffset = priceString.IndexOf(decimalSeparator) + decimalPrecision + decimalSeparator.Length;
             decimalOffset = Mathf.Min(decimalOffset, priceString.Length);
             priceString = priceString.Substring(0, decimalOffset);
         }

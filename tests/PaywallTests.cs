@@ -58,12 +58,17 @@ public class PaywallTests
         Assert.Equal("4.99", Month(59.99, 12));
         Assert.Equal("9.90", Month(9.9, 1));
         Assert.Equal("10", Month(10, 1));
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("es-ES");
+        try { Assert.Equal("4,99", Month(59.99, 12)); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]
     public void BuyingBehindTheGateSubscribesOnlyWithTheRightAnswer()
     {
         App.Start();
+        Show();
         Show(gate: true);
         App.Click("Buy");
         App.Gate(false);
@@ -74,7 +79,7 @@ public class PaywallTests
         Host.Run(0.1f);
         Assert.True(RalrezoManager.GetInstance().user.Subscribed);
         Assert.True(App.Find("Welcome").activeSelf);
-        Assert.True(App.Logged("Analytics subscription_purchase_ok"));
+        Assert.Single(App.Log, l => l.Contains("Analytics subscription_purchase_ok"));
     }
 
     [Fact]
@@ -111,6 +116,10 @@ public class PaywallTests
         Assert.False(Paywall.payment.HaveOffer());
         Paywall.payment.SetOnboardingProductToBuy();
         Assert.Equal("month", ProductToBuy);
+        App.Start();
+        Show(screen: Name.Offer, product: "month");
+        App.Click("BuyOffer");
+        Assert.True(App.Logged("Store: the purchase of month ended Cancelled"));
     }
 
     [Fact]
