@@ -791,7 +791,7 @@ public class KidsModeController : IHome
 
         // If the playlist ended on another item than the one last selected here, the scroll jumps
         // to it without animation.
-        if (lastActivity.ID != AppController.GetInstance().GetLastActivity().ID)
+        if (lastActivity != null && lastActivity.ID != AppController.GetInstance().GetLastActivity().ID)
         {
             scroll.GoTo(lastActivity, false);
             StopAutoplay();

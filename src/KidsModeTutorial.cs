@@ -13,6 +13,11 @@ public class KidsModeTutorial : MonoBehaviour
         skipButton.gameObject.SetActive(false);
     }
 
+    void OnDestroy()
+    {
+        TutorialMgr.GetInstance().OnFinish -= HideSkipButton;
+    }
+
     public void ON_CLICK_SKIP()
     {
         SkipTutorial();

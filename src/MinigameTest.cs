@@ -277,7 +277,7 @@ public abstract class MinigameTest : MonoBehaviour
 
         AudioSetup voice = new AudioSetup(m_voicesPath + "Easy/1", "Instruction");
         AudioSetup ting = new AudioSetup("General/Ting", "Instruction", ".wav", AudioCategory.sound);
-        AudioSetup word = currentObjective.element.wordAudio;
+        AudioSetup word = currentObjective.element.wordAudio.SetID("Instruction");
 
         seq.Add(voice, 0); seq.Add(ting, 0); seq.Add(word, 0);
 

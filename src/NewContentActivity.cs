@@ -62,8 +62,11 @@ public class NewContentActivity : MonoBehaviour
 
     public void Place(Vector2 pos)
     {
-        // Kinematic stops physics from moving the icon while it scales and spins in place.
+        // Kinematic stops physics from moving the icon while it scales and spins in place, and the
+        // throw's velocity and spin are dropped so that it does not drift.
         m_rigidbody2D.isKinematic = true;
+        m_rigidbody2D.velocity = Vector2.zero;
+        m_rigidbody2D.angularVelocity = 0;
         gameObject.SetActive(true);
 
         m_rectTransform.anchoredPosition = pos;

@@ -41,7 +41,7 @@ public class QuizTests
         for (int round = 0; round < 4; round++)
         {
             Host.Run(3.1f);
-            Assert.Equal(round + 1, Count("Audio Word: blank"));
+            Assert.Equal(round + 1, Count("Audio Instruction: blank"));
             picks += PickUntilRight();
             Host.Run(1.9f);
         }
