@@ -7,8 +7,8 @@ using Belsadex.Lingokids.Analytics;
 public class KidsModeController : IHome
 {
     /// <summary>
-    /// The history scroll sits at index 0 and runs mirrored to the arrows; RefreshArrows,
-    /// IsFirstActivitySelected and IsLastActivitySelected all depend on this value being 0.
+    /// The history scroll runs mirrored to the arrows: RefreshArrows, IsFirstActivitySelected and
+    /// IsLastActivitySelected swap its first and last.
     /// </summary>
     const int ACTIVITIES_SCROLL_INDEX = 1;
     const int HISTORY_SCROLL_INDEX = 0;
@@ -277,18 +277,18 @@ public class KidsModeController : IHome
         {
             ActivityInterface activity = GetCurrentActivity();
 
-            Belsadex.Lingokids.Analytics.Events.ResetContextParams(Belsadex.Lingokids.Analytics.Events.Context.Subscription);
-            Belsadex.Lingokids.Analytics.Events.SetContextParam(Belsadex.Lingokids.Analytics.Events.Context.Subscription, Belsadex.Lingokids.Analytics.Events.Parameter.Source, "launcher");
-            Belsadex.Lingokids.Analytics.Events.SetContextParam(Belsadex.Lingokids.Analytics.Events.Context.Subscription, Belsadex.Lingokids.Analytics.Events.Parameter.Feature, "activity");
-            Belsadex.Lingokids.Analytics.Events.SetContextParam(Belsadex.Lingokids.Analytics.Events.Context.Subscription, Belsadex.Lingokids.Analytics.Events.Parameter.Activity, activity.ID);
-            Belsadex.Lingokids.Analytics.Events.SetContextParam(Belsadex.Lingokids.Analytics.Events.Context.Subscription, Belsadex.Lingokids.Analytics.Events.Parameter.Partner, activity.Partner);
+            Events.ResetContextParams(Events.Context.Subscription);
+            Events.SetContextParam(Events.Context.Subscription, Events.Parameter.Source, "launcher");
+            Events.SetContextParam(Events.Context.Subscription, Events.Parameter.Feature, "activity");
+            Events.SetContextParam(Events.Context.Subscription, Events.Parameter.Activity, activity.ID);
+            Events.SetContextParam(Events.Context.Subscription, Events.Parameter.Partner, activity.Partner);
 
-            Belsadex.Lingokids.Analytics.Events.Subscription.SendSubscriptionParentalControl(success.ToString());
+            Events.Subscription.SendSubscriptionParentalControl(success.ToString());
             // Offers go only to a passed gate with a connection. The first of rate-us reward,
             // referral or paywall that shows is the only one shown.
             if (success && NetworkMgr.GetInstance().HasInternetConnection())
             {
-                Belsadex.Lingokids.Analytics.Events.SetContextParam(Belsadex.Lingokids.Analytics.Events.Context.Rate_Us_Reward, Belsadex.Lingokids.Analytics.Events.Parameter.Feature, "activity");
+                Events.SetContextParam(Events.Context.Rate_Us_Reward, Events.Parameter.Feature, "activity");
 
                 bool shown = false;
                 bool shownReferral = false;
@@ -321,7 +321,7 @@ public class KidsModeController : IHome
         // The analytics source is set even when the selection is already at the end and nothing
         // moves.
         m_actionFromUser = userAction;
-        Belsadex.Lingokids.Analytics.Events.SetContextParam(Belsadex.Lingokids.Analytics.Events.Context.Activity, Belsadex.Lingokids.Analytics.Events.Parameter.Source, Belsadex.Lingokids.Analytics.Events.Value.Arrows);
+        Events.SetContextParam(Events.Context.Activity, Events.Parameter.Source, Events.Value.Arrows);
 
         if (!IsLastActivitySelected())
         {
@@ -335,7 +335,7 @@ public class KidsModeController : IHome
     public void SelectPreviousActivity(bool userAction = false)
     {
         m_actionFromUser = userAction;
-        Belsadex.Lingokids.Analytics.Events.SetContextParam(Belsadex.Lingokids.Analytics.Events.Context.Activity, Belsadex.Lingokids.Analytics.Events.Parameter.Source, Belsadex.Lingokids.Analytics.Events.Value.Arrows);
+        Events.SetContextParam(Events.Context.Activity, Events.Parameter.Source, Events.Value.Arrows);
 
         if (!IsFirstActivitySelected())
         {
@@ -347,7 +347,7 @@ public class KidsModeController : IHome
     public void SelectActivity(ActivityInterface activity, bool userAction = false)
     {
         m_actionFromUser = userAction;
-        Belsadex.Lingokids.Analytics.Events.SetContextParam(Belsadex.Lingokids.Analytics.Events.Context.Activity, Belsadex.Lingokids.Analytics.Events.Parameter.Source, Belsadex.Lingokids.Analytics.Events.Value.Horizontal_Scroll);
+        Events.SetContextParam(Events.Context.Activity, Events.Parameter.Source, Events.Value.Horizontal_Scroll);
         OnActivityChange(GetCurrentActivity());
         scroll.GoTo(activity);
     }
@@ -570,14 +570,14 @@ public class KidsModeController : IHome
 
 	protected override void SendEnterEvent()
 	{
-        Belsadex.Lingokids.Analytics.Events.Home.SendLauncherEnter(Belsadex.Lingokids.Analytics.Events.Value.KidsMode.ToString());
+        Events.Home.SendLauncherEnter(Events.Value.KidsMode.ToString());
 	}
 
     protected override void SetupEventContext()
     {
-        Belsadex.Lingokids.Analytics.Events.SetContextParam(Belsadex.Lingokids.Analytics.Events.Context.Launcher, Belsadex.Lingokids.Analytics.Events.Parameter.Source, Belsadex.Lingokids.Analytics.Events.Value.Kids_Launcher);
-        Belsadex.Lingokids.Analytics.Events.SetContextParam(Belsadex.Lingokids.Analytics.Events.Context.Rate_Us_Reward, Belsadex.Lingokids.Analytics.Events.Parameter.Source, Belsadex.Lingokids.Analytics.Events.Value.Launcher);
-        Belsadex.Lingokids.Analytics.Events.SetContextParam(Belsadex.Lingokids.Analytics.Events.Context.LKLive, Belsadex.Lingokids.Analytics.Events.Parameter.Source, Belsadex.Lingokids.Analytics.Events.Value.Launcher);
+        Events.SetContextParam(Events.Context.Launcher, Events.Parameter.Source, Events.Value.Kids_Launcher);
+        Events.SetContextParam(Events.Context.Rate_Us_Reward, Events.Parameter.Source, Events.Value.Launcher);
+        Events.SetContextParam(Events.Context.LKLive, Events.Parameter.Source, Events.Value.Launcher);
     }
 
     protected override void RunDeepLink()
@@ -675,19 +675,19 @@ public class KidsModeController : IHome
 
         if (scrollIndex == ACTIVITIES_SCROLL_INDEX)
         {
-	        Belsadex.Lingokids.Analytics.Events.History.SendHistoryExit();
+	        Events.History.SendHistoryExit();
             changeScrollButton.ChangeButtonState(ChangeScrollButtonController.ButtonState.Activities);
             m_activitiesMode = ActivitiesMode.Regular;
         }
         else if (scrollIndex == HISTORY_SCROLL_INDEX)
         {
-            Belsadex.Lingokids.Analytics.Events.History.SendHistoryEnter();
+            Events.History.SendHistoryEnter();
             changeScrollButton.ChangeButtonState(ChangeScrollButtonController.ButtonState.History);
             m_activitiesMode = ActivitiesMode.History;
         }
 
         m_actionFromUser = true;
-        Belsadex.Lingokids.Analytics.Events.SetContextParam(Belsadex.Lingokids.Analytics.Events.Context.Activity, Belsadex.Lingokids.Analytics.Events.Parameter.Source, Belsadex.Lingokids.Analytics.Events.Value.Arrows);
+        Events.SetContextParam(Events.Context.Activity, Events.Parameter.Source, Events.Value.Arrows);
         OnActivityChange(GetCurrentActivity());
         scroll.GoTo(0, false);
         RefreshArrows();
@@ -747,7 +747,7 @@ public class KidsModeController : IHome
         // Only user-driven selections are reported, so autoplay advances don't count.
         if (m_actionFromUser)
         {
-            Belsadex.Lingokids.Analytics.Events.Home.SendActivitySelect(activity.ID, activity.Type, activity._categoryManager.Name, activity._categoryManager._topicManager.ID, activity.Partner, !isPlayable);
+            Events.Home.SendActivitySelect(activity.ID, activity.Type, activity._categoryManager.Name, activity._categoryManager._topicManager.ID, activity.Partner, !isPlayable);
         }
 
         // Stored on every selection and read back by the next non-first Setup.
@@ -853,14 +853,14 @@ public class KidsModeController : IHome
 
     void RefreshArrows()
     {
-        // Both arrows are enabled first, then at most one is disabled. On history (index 0) the
-        // arrow directions are mirrored.
+        // Both arrows are enabled first, then at most one is disabled. On history the arrow
+        // directions are mirrored.
         leftArrow.interactable = true;
         rightArrow.interactable = true;
 
         if(scroll.IsFirstSelected())
         {
-            if (scroll.GetCurrentIndex() == 0)
+            if (scroll.GetCurrentIndex() == HISTORY_SCROLL_INDEX)
             {
                 rightArrow.interactable = false;
             }
@@ -871,7 +871,7 @@ public class KidsModeController : IHome
         }
         else if(scroll.IsLastSelected())
         {
-            if (scroll.GetCurrentIndex() == 0)
+            if (scroll.GetCurrentIndex() == HISTORY_SCROLL_INDEX)
             {
                 leftArrow.interactable = false;
             }
@@ -886,12 +886,12 @@ public class KidsModeController : IHome
     {
         // These must stay consistent with RefreshArrows: on the history scroll, first and last
         // swap.
-        return scroll.GetCurrentIndex() == 0 ? scroll.IsLastSelected() : scroll.IsFirstSelected();
+        return scroll.GetCurrentIndex() == HISTORY_SCROLL_INDEX ? scroll.IsLastSelected() : scroll.IsFirstSelected();
     }
 
     bool IsLastActivitySelected()
     {
-        return scroll.GetCurrentIndex() == 0 ? scroll.IsFirstSelected() : scroll.IsLastSelected();
+        return scroll.GetCurrentIndex() == HISTORY_SCROLL_INDEX ? scroll.IsFirstSelected() : scroll.IsLastSelected();
     }
 
     void ChangePreviewMode(PreviewMode mode)
