@@ -72,7 +72,7 @@ public class SubscriptionLocalization : MonoBehaviour
 
         if (labelID == "terms2")
         {
-            string platformText = $"{m_localizationID}{"termsText"}.{platform}";
+            string platformText = $"{m_localizationID}termsText.{platform}";
             if (Localization.HasText(platformText))
             {
                 localizedString = Localization.GetText(platformText);

@@ -66,19 +66,19 @@ public class SubscriptionOfferLocalization : MonoBehaviour
         switch (labelID)
         {
             case "oldPrice":
-                oldLocalizedString = oldLocalizedString.Replace("#PRICE#", m_payment.GetMonthPrice(product)); ;
+                oldLocalizedString = oldLocalizedString.Replace("#PRICE#", m_payment.GetMonthPrice(product));
                 oldLocalizedString = oldLocalizedString.Replace("#CURRENCY_SYMBOL#", product.currencySymbol);
 
                 m_textUI.text = oldLocalizedString;
                 break;
             case "newPrice":
-                offerLocalizedString = offerLocalizedString.Replace("#PRICE#", m_payment.GetMonthPrice(productOffer)); ;
+                offerLocalizedString = offerLocalizedString.Replace("#PRICE#", m_payment.GetMonthPrice(productOffer));
                 offerLocalizedString = offerLocalizedString.Replace("#CURRENCY_SYMBOL#", productOffer.currencySymbol);
 
                 m_textUI.text = offerLocalizedString;
                 break;
             case "terms2":
-                offerLocalizedString = offerLocalizedString.Replace("#PRICE#", productOffer.priceAmount.ToString()); ;
+                offerLocalizedString = offerLocalizedString.Replace("#PRICE#", productOffer.priceAmount.ToString());
                 offerLocalizedString = offerLocalizedString.Replace("#CURRENCY_SYMBOL#", productOffer.currencySymbol);
                 
                 m_textUI.text = offerLocalizedString;

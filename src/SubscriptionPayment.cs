@@ -132,8 +132,7 @@ public class SubscriptionPayment : MonoBehaviour
     {
         if (!string.IsNullOrEmpty(productId))
         {
-            StoreProduct prod = RalrezoIAP.GetInstance().GetDefaultPlatformStoreProduct(productId);
-            m_forcedProduct = prod;
+            m_forcedProduct = RalrezoIAP.GetInstance().GetDefaultPlatformStoreProduct(productId);
         }
         else
         {

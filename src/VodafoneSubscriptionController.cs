@@ -137,9 +137,7 @@ public class VodafoneSubscriptionController : MonoBehaviour
 		{
 			JSON json = new JSON();
 			json.serialized = result;
-		    string s =  json.ToString("url");
-            
-            VodafoneWebView.GetInstance().Show(s, OnVodafoneSubscription);
+            VodafoneWebView.GetInstance().Show(json.ToString("url"), OnVodafoneSubscription);
         }
         else
         {

@@ -11,7 +11,7 @@ public class VodafoneWebView : Webview
     OnSubscriptionEnded _callback;
 
     static VodafoneWebView instance;
-    String oldURL;
+    String callbackURL;
     String successURL;
     String failURL;
 
@@ -38,7 +38,7 @@ public class VodafoneWebView : Webview
         this._callback = callback;
         CreateWebview(url, true, true, false);
         m_webView.insets = new UniWebViewEdgeInsets(0, 0, 0, 0);
-        oldURL = ConfigJSONReader.getFeature("vodafone").ToString("urlCallback");
+        callbackURL = ConfigJSONReader.getFeature("vodafone").ToString("urlCallback");
         successURL = ConfigJSONReader.getFeature("vodafone").ToString("urlCallbackSuccess");
         failURL = ConfigJSONReader.getFeature("vodafone").ToString("urlCallbackFail");
 
