@@ -118,7 +118,7 @@ public abstract class MinigameTest : MonoBehaviour
             {
                 // An objective with no attempts reports 0. For example, 1 correct in 3 attempts
                 // gives 0.33.
-                rate = ((float)objective.corrects / (float)objective.attempts);
+                rate = (float)objective.corrects / objective.attempts;
             }
             // Overall
             corrects += objective.corrects;
@@ -140,7 +140,7 @@ public abstract class MinigameTest : MonoBehaviour
 
         if (attempts > 0)
         {
-            overall = (float)corrects / (float)attempts;
+            overall = corrects / attempts;
         }
 
         string paramOverall = Events.Parameter.Successes_VS_Attempts.ToString().ToLower() + ".overall";

@@ -210,9 +210,9 @@ public class NewContentController : MonoBehaviour
 
     private NewContentActivity CreateActivity(ActivityInterface activity)
     {
-        NewContentActivity a = Instantiate(activityPrefab);
-        a.Setup(activitiesParent, initialActivityPosition, activity);
-        return a;
+        NewContentActivity icon = Instantiate(activityPrefab);
+        icon.Setup(activitiesParent, initialActivityPosition, activity);
+        return icon;
     }
 
     #endregion

@@ -124,8 +124,8 @@ public class PuzzleTest : MinigameTest
 
         // Copies the canvas alpha into the animation tint so the character fades out with the
         // quiz.
-        var c = animationController.clip.tint;
-        c.a = mainCanvasGroup.alpha;
-        animationController.clip.tint = c;
+        var tint = animationController.clip.tint;
+        tint.a = mainCanvasGroup.alpha;
+        animationController.clip.tint = tint;
     }
 }
